@@ -1,0 +1,13 @@
+namespace Garlalin.Data
+{
+    /// <summary>
+    /// Travel deal reply; same deal shape as FindDeals, plus the destination.
+    /// </summary>
+    public class FindTravelDeals
+    {
+        public string travelTo { get; set; }
+
+        public double now { get; set; }
+        public Deal[] array { get; set; }
+    }
+}
