@@ -7,7 +7,7 @@ namespace Garlalin.Connect
 {
     public static class HttpAPIUrls
     {
-        public const string ROOT="http://www.groupbuy.example/symbian/";
+        public static string ROOT="http://www.groupbuy.example/symbian/";
         public const string WAP_ROOT="http://m.groupbuy.example/";
  
         public const string FINDCITYS = "findcitys";

@@ -2,7 +2,7 @@ using System;
 
 namespace Garlalin.Data
 {
-    public class FindCoupons
+    public partial class FindCoupons
     {
         public enum CouponOrderByState
         {
@@ -15,7 +15,7 @@ namespace Garlalin.Data
         public int count { get; set; }
         public Coupon[] array { get; set; }
     }
-    public class Coupon
+    public partial class Coupon
     {
         public string businessName { get; set; }
         public bool hideSms { get; set; }

@@ -3,7 +3,7 @@ namespace Garlalin.Data
     /// <summary>
     /// Reply wrapping a single deal.
     /// </summary>
-    public class FindDeal 
+    public partial class FindDeal
     {
         public Deal deal { get; set; }
     }

@@ -3,7 +3,7 @@ using System.Runtime.Serialization.Json;
 
 namespace Garlalin.Data
 {
-    public class FindDeal
+    public partial class FindDeal
     {
         public string tinyImage { get; set; }
         public string tinyurl { get; set; }

@@ -3,11 +3,10 @@ namespace Garlalin.Data
     /// <summary>
     /// Travel deal reply; same deal shape as FindDeals, plus the destination.
     /// </summary>
-    public class FindTravelDeals
+    public partial class FindTravelDeals
     {
         public string travelTo { get; set; }
 
         public double now { get; set; }
-        public Deal[] array { get; set; }
     }
 }

@@ -3,7 +3,7 @@ namespace Garlalin.Data
     /// <summary>
     /// Nothing here ties count to the array's length.
     /// </summary>
-    public class FindTravelDeals
+    public partial class FindTravelDeals
     {
         public int count { get; set; }
         public Deal[] array { get; set; }

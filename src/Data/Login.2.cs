@@ -5,9 +5,8 @@ namespace Garlalin.Data
     /// <summary>
     /// Login reply; id is a string here, unlike the numeric ids elsewhere.
     /// </summary>
-    public class Login
+    public partial class Login
     {
-        public int succ { get; set; }
         public String msg { get; set; }
         public String id { get; set; }
         public String username { get; set; }

@@ -1,6 +1,6 @@
 namespace Garlalin.Data
 {
-    public class Login
+    public partial class Login
     {
         public static Login loginInfo;
 
