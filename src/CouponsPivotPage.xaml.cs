@@ -83,7 +83,7 @@ namespace Garlalin
             int page_index = (int)coupon_index;
             //开始下载更多单子
             if (GetListBox(coupon_index).Items.Count > 0
-                && listboxScrollviewer[page_index].VerticalOffset + 0.1 > listboxScrollviewer[page_index].ViewportHeight
+                && listboxScrollviewer[page_index].VerticalOffset + 0.1 > listboxScrollviewer[page_index].ScrollableHeight
                 && couponsCount[page_index] > GetListBox(coupon_index).Items.Count
                 && !isDownloading[page_index]
                 )

@@ -39,6 +39,16 @@ namespace Garlalin
             NavigationService.Navigate(new Uri("/LoginPage.xaml", UriKind.Relative));
         }
 
+        private void couponsButton_Click(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new Uri("/CouponsPivotPage.xaml", UriKind.Relative));
+        }
+
+        private void ordersButton_Click(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new Uri("/OrdersPivotPage.xaml", UriKind.Relative));
+        }
+
         private void logoutButton_Click(object sender, RoutedEventArgs e)
         {
             Data.Login.loginInfo = null;
