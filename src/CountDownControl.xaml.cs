@@ -36,11 +36,11 @@ namespace Garlalin
         public void SetEndTime(DateTime endTime) 
         {
             this.endTime = endTime;
-            SetTimeValue();
             if(!timer.IsEnabled)
             {
                 timer.Start();
             }
+            SetTimeValue();
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace Garlalin
         {
             if (coupon != null)
             {
-                string bodyStr = "团购网:感谢团购"+coupon.title+"，消费码为"+coupon.password+(coupon.mobile==null?"":"，商家电话:"+coupon.mobile)+"。[OPI]";
+                string bodyStr = "团购网:感谢团购"+coupon.title+"，消费码为"+coupon.password+(string.IsNullOrEmpty(coupon.mobile)?"":"，商家电话:"+coupon.mobile)+"。[OPI]";
                 SmsComposeTask smsComposeTask = new SmsComposeTask();  
                 smsComposeTask.Body = bodyStr;  
                 smsComposeTask.Show(); 

@@ -30,8 +30,9 @@ namespace Garlalin
         private void CouponsPivot_LoadedPivotItem(object sender, PivotItemEventArgs e)
         {
             int page_index = CouponsPivot.SelectedIndex;
-            // A tab downloads its first page only once; later visits keep the list already built.
-            if (!hadLoadedItem[page_index])
+            // A tab downloads its first page only once, and not again while it is downloading; later
+            // visits keep the list already built.
+            if (!hadLoadedItem[page_index] && !isDownloading[page_index])
             {
                 // The ScrollViewer is looked up once and cached, because DownloadNewOrders reads
                 // its offsets on every manipulation.

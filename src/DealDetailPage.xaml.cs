@@ -149,20 +149,20 @@ namespace Garlalin
         }
 
         /// <summary>
-        /// Each "&lt;br/&gt;" becomes a line break, and any remaining "&lt;br&gt;" is dropped. The
-        /// Replace calls and the Trim calls below read these fields without null checks, so each of
-        /// the three fields must be non-null by this point.
+        /// Each "&lt;br/&gt;" becomes a line break, and any remaining "&lt;br&gt;" is dropped. A
+        /// missing phone or address becomes empty, and a missing title shows empty; each row is
+        /// hidden when empty.
         /// </summary>
         private void SetBusinessContent()
         {
-            findDeal.businessPhone = findDeal.businessPhone.Replace("<br/>", "\n");
+            findDeal.businessPhone = (findDeal.businessPhone ?? "").Replace("<br/>", "\n");
             findDeal.businessPhone = findDeal.businessPhone.Replace("<br>", "");
-            findDeal.businessAddress = findDeal.businessAddress.Replace("<br/>", "\n");
+            findDeal.businessAddress = (findDeal.businessAddress ?? "").Replace("<br/>", "\n");
             findDeal.businessAddress = findDeal.businessAddress.Replace("<br>", "");
             businessNameGrid.Visibility = (findDeal.businessTitle != null && (findDeal.businessTitle.Trim().Length > 0)) ? Visibility.Visible : Visibility.Collapsed;
             businessAddressGrid.Visibility = (findDeal.businessAddress != null && (findDeal.businessAddress.Trim().Length > 0)) ? Visibility.Visible : Visibility.Collapsed;
             businessTelGrid.Visibility = (findDeal.businessPhone != null && (findDeal.businessPhone.Trim().Length > 0)) ? Visibility.Visible : Visibility.Collapsed;
-            businessNameTextBlock.Text = string.Format("{0}", findDeal.businessTitle.Trim());
+            businessNameTextBlock.Text = string.Format("{0}", (findDeal.businessTitle ?? "").Trim());
             businessAddressTextBlock.Text = string.Format("{0}", findDeal.businessAddress.Trim());
             businessTelTextBlock.Text = string.Format("{0}", findDeal.businessPhone.Trim());
             BusinessGrid.Visibility = Visibility.Visible;

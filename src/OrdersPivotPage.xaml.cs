@@ -45,8 +45,8 @@ namespace Garlalin
         {
             int index = OrdersPivot.SelectedIndex;
             // hadLoadedItem becomes true only on a successful load, so a tab whose earlier attempt
-            // failed retries when it is shown again.
-            if (!hadLoadedItem[index])
+            // failed retries when it is shown again; a tab whose first page is still downloading waits for it.
+            if (!hadLoadedItem[index] && !isDownloading[index])
             {
                 if (listboxScrollviewer[index] == null)
                 {

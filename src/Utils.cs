@@ -57,6 +57,7 @@ namespace Garlalin
                     }
                     isBegan = true;
                     number += str[i];
+                    endPos = i + 1;
                 }
                 else
                 {
@@ -80,7 +81,6 @@ namespace Garlalin
                   }
                     
                 }
-                endPos = i + 1;
             }
             if (number.Length < 7)
             {

@@ -143,7 +143,7 @@ namespace Garlalin.Connect
                 string onestr;
                 foreach (string key in uriParams.Keys)
                 {
-                    onestr = string.Format("{0}", uriParams[key]);
+                    onestr = System.Uri.EscapeDataString(string.Format("{0}", uriParams[key]));
                     result = result + key + "=" + onestr + "&";
                 }
                 result = result.Substring(0, result.Length - 1);

@@ -75,6 +75,9 @@ namespace Garlalin.Tests
             Login wrong = (Login)Download(d => d.Login("zhang@example.com", "654321"));
             Assert.Equal(0, wrong.succ);
             Assert.Equal("用户名或密码错误", wrong.msg);
+
+            Login reserved = (Login)Download(d => d.Login("li@example.com", "abc+def&1"));
+            Assert.Equal(1, reserved.succ);
         }
 
         [Fact]

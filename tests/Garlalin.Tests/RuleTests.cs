@@ -171,6 +171,7 @@ namespace Garlalin.Tests
             Assert.Equal("400-800-1234", Utils.ParserPhoneNumber("400-800-1234<br/>010-65001234"));
             Assert.Equal("6512345 678", Utils.ParserPhoneNumber("6512345 678 9"));
             Assert.Equal("010-65001234", Utils.ParserPhoneNumber("电话：010-65001234，周一至周五"));
+            Assert.Equal("6512345", Utils.ParserPhoneNumber("6512345 转总台"));
             Assert.Null(Utils.ParserPhoneNumber("分机 12345"));
             Assert.Null(Utils.ParserPhoneNumber(null));
         }
