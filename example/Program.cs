@@ -66,7 +66,7 @@ foreach (Deal deal in travelDeals.travelDeals)
 
 // LoginPage.
 Login login = (Login)Download(d => d.Login(email, password));
-if (login.succ != 1)
+if (login.succ != Utils.SUCCESS_CODE)
 {
     Console.WriteLine($"登录失败: {login.msg}");
     return;

@@ -84,7 +84,7 @@ namespace Garlalin
             int page_index = (int)coupon_index;
             //开始下载更多单子
             if (GetListBox(coupon_index).Items.Count > 0
-                && listboxScrollviewer[page_index].VerticalOffset + 0.1 > listboxScrollviewer[page_index].ScrollableHeight
+                && listboxScrollviewer[page_index].VerticalOffset + Utils.LISTBOX_V_OFFSET_MISTAKE > listboxScrollviewer[page_index].ScrollableHeight
                 && couponsCount[page_index] > GetListBox(coupon_index).Items.Count
                 && !isDownloading[page_index]
                 )
@@ -137,7 +137,7 @@ namespace Garlalin
                 FindCoupons findCoupons = data as FindCoupons;
                 // A succ value other than 1 is treated as an expired session, not as an empty
                 // result.
-                if (findCoupons.succ == 1)
+                if (findCoupons.succ == Utils.SUCCESS_CODE)
                 {
                     // The total from the server is kept to decide in DownloadNewOrders whether
                     // more pages remain.
@@ -193,7 +193,7 @@ namespace Garlalin
             {
                 // The result replaces the shared login info even when login failed.
                 Login.loginInfo = data as Login;
-                if (Login.loginInfo.succ == 1)
+                if (Login.loginInfo.succ == Utils.SUCCESS_CODE)
                 { //登录成功                        
                     Refresh((CouponOrderByState)CouponsPivot.SelectedIndex);
                 }

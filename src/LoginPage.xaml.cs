@@ -79,7 +79,7 @@ namespace Garlalin
             if (data != null && data is Data.Login)
             {
                 Data.Login login = data as Data.Login;
-                if (login.succ == 1)
+                if (login.succ == Utils.SUCCESS_CODE)
                 {
                     Data.Login.loginInfo = login;
                     // 全局变量添加登录信息

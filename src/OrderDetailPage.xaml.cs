@@ -85,7 +85,7 @@ namespace Garlalin
                 var response = r as Garlalin.Data.FindOrder;
                 // Any succ other than 1 is treated as an expired session and offers a login with
                 // the saved user name and password.
-                if (response.succ == 1)
+                if (response.succ == Utils.SUCCESS_CODE)
                 {
                     titleTextBlock.Text = response.item.title;
                     numberTextBlock.Text = String.Format("{0}", response.item.count);
@@ -129,7 +129,7 @@ namespace Garlalin
                 // The result is stored even when succ is not 1. loginInfo is then non-null, and
                 // later refreshes use it.
                 Garlalin.Data.Login.loginInfo = r as Garlalin.Data.Login;
-                if (Garlalin.Data.Login.loginInfo.succ == 1)
+                if (Garlalin.Data.Login.loginInfo.succ == Utils.SUCCESS_CODE)
                 {
                     // If the refetched order again returns a succ other than 1, the login prompt
                     // appears again.

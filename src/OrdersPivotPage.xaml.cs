@@ -112,7 +112,7 @@ namespace Garlalin
             // scrolled to within 0.1 of the bottom, the server's total count exceeds the rows
             // already shown, and no request for this tab is in flight. This keeps repeated swipes
             // from fetching the same page twice.
-            if (GetListBox(order_index).Items.Count > 0 && listboxScrollviewer[index].VerticalOffset + 0.1 > listboxScrollviewer[index].ScrollableHeight
+            if (GetListBox(order_index).Items.Count > 0 && listboxScrollviewer[index].VerticalOffset + Utils.LISTBOX_V_OFFSET_MISTAKE > listboxScrollviewer[index].ScrollableHeight
                  && ordersCount[index] > GetListBox(order_index).Items.Count && !isDownloading[index])
             {
                 Refresh(order_index);
@@ -163,7 +163,7 @@ namespace Garlalin
                 // Any succ other than 1 is treated as an expired login. Re-login uses the stored
                 // credentials and, once it succeeds, refreshes whichever tab is selected at that
                 // moment.
-                if (findOrders.succ == 1)
+                if (findOrders.succ == Utils.SUCCESS_CODE)
                 {
                     ordersCount[index] = findOrders.count;
                     switch (order_index)
@@ -216,7 +216,7 @@ namespace Garlalin
             if (data != null && data is Data.Login)
             {
                 Data.Login.loginInfo = data as Data.Login;
-                if (Data.Login.loginInfo.succ == 1)
+                if (Data.Login.loginInfo.succ == Utils.SUCCESS_CODE)
                 {
                     Refresh((OrderIndex)OrdersPivot.SelectedIndex);
                 }
