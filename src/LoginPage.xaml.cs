@@ -39,11 +39,11 @@ namespace Garlalin
         private void LoginClicked(object sender, RoutedEventArgs e)
         {
             string userName = userNameTextBox.Text;
-            string passseord = passwordBox.Password;
+            string password = passwordBox.Password;
             if (userName == null || userName.Length <= 0)
             {
                 userNameWarnTextBlock.Visibility = Visibility.Visible;
-                if (passseord == null || passseord.Length <= 0)
+                if (password == null || password.Length <= 0)
                 {
                     passwordWarnTextBlock.Visibility = Visibility.Visible;
                 }
@@ -54,7 +54,7 @@ namespace Garlalin
             }
             else
             {
-                if (passseord == null || passseord.Length <= 0)
+                if (password == null || password.Length <= 0)
                 {
                     passwordWarnTextBlock.Visibility = Visibility.Visible;
                 }
@@ -63,7 +63,7 @@ namespace Garlalin
                     DataDownload dataDownload = new DataDownload();
                     dataDownload.OnDataDownloadStarted += new DataDownload.DataDownloadStarted(dataDownload_OnDataDownloadStarted);
                     dataDownload.OnDataDownloadCompleted += new DataDownload.DataDownloadCompleted(dataDownload_OnDataDownloadCompleted);
-                    dataDownload.Login(userName, passseord);
+                    dataDownload.Login(userName, password);
                 }
             }
         }
