@@ -74,7 +74,7 @@ namespace Garlalin
             DataDownload dd = new DataDownload();
             dd.OnDataDownloadStarted += new DataDownload.DataDownloadStarted(dataDownload_OnDataDownloadStarted);
             dd.OnDataDownloadCompleted += new DataDownload.DataDownloadCompleted(dataDownload_OnDataDownloadCompleted);
-            dd.FindDeals((double)city.areaId);
+            dd.FindDeals(city.areaId);
         }
 
         private void dataDownload_OnDataDownloadStarted(object sender)

@@ -84,11 +84,11 @@ namespace Garlalin
 
 
 
-                return (char)(n + (int)'0');
+                return (char)(n + '0');
 
             else
 
-                return (char)(n - 10 + (int)'a');
+                return (char)(n - 10 + 'a');
 
         }
 

@@ -15,7 +15,7 @@ namespace Garlalin.Data
             {
                 // Fallback city, built new on each get so callers can change it without sharing
                 // state.
-                return new City { areaId = 1.0001e8, areaName = "北京市", cityUrl = "beijing", shortName = "北京" };
+                return new City { areaId = 100010000, areaName = "北京市", cityUrl = "beijing", shortName = "北京" };
             }
         }
     }
