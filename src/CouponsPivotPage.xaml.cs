@@ -34,7 +34,7 @@ namespace Garlalin
             // visits keep the list already built.
             if (!hadLoadedItem[page_index] && !isDownloading[page_index])
             {
-                // The ScrollViewer is looked up once and cached, because DownloadNewOrders reads
+                // The ScrollViewer is looked up once and cached, because DownloadNewCoupons reads
                 // its offsets on every manipulation.
                 if (listboxScrollviewer[page_index] == null)
                     listboxScrollviewer[page_index] = Utils.FindChildOfType<ScrollViewer>(GetListBox((CouponOrderByState)page_index));
@@ -66,20 +66,20 @@ namespace Garlalin
 
         private void buyTimeListBox_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
         {
-            DownloadNewOrders(CouponOrderByState.BuyTime);
+            DownloadNewCoupons(CouponOrderByState.BuyTime);
         }
 
         private void expireTimeListBox_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
         {
-            DownloadNewOrders(CouponOrderByState.ExpireTime);
+            DownloadNewCoupons(CouponOrderByState.ExpireTime);
         }
 
         private void hadUsedListBox_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
         {
-            DownloadNewOrders(CouponOrderByState.HadUsed);
+            DownloadNewCoupons(CouponOrderByState.HadUsed);
         }
 
-        private void DownloadNewOrders(CouponOrderByState coupon_index)
+        private void DownloadNewCoupons(CouponOrderByState coupon_index)
         {
             int page_index = (int)coupon_index;
             //开始下载更多单子
@@ -139,7 +139,7 @@ namespace Garlalin
                 // result.
                 if (findCoupons.succ == Utils.SUCCESS_CODE)
                 {
-                    // The total from the server is kept to decide in DownloadNewOrders whether
+                    // The total from the server is kept to decide in DownloadNewCoupons whether
                     // more pages remain.
                     couponsCount[page_index] = findCoupons.count;
                     switch (coupon_index)
